@@ -2323,7 +2323,7 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
 
                 stringBuilder.AppendFormatSafe("CurrentStateServiceToCore: {0}, ", _currentStateServiceToCore);
 
-                stringBuilder.AppendFormatSafe("CurrentStateProxyToService: {0}", _currentStateProxyToService);
+                stringBuilder.AppendFormatSafe("CurrentStateProxyToCore: {0}", _currentStateProxyToCore);
             }
             catch (Exception)
             { }
