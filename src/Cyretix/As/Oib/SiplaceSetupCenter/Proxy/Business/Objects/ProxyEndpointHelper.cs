@@ -2,9 +2,11 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
 {
     using System;
     using System.Configuration;
+    using System.Linq;
     using System.Net;
     using System.Net.Sockets;
     using System.ServiceModel;
+    using System.ServiceModel.Configuration;
     using Cyretix.As.Oib.Common.Utilities;
 
     /// <summary>
@@ -85,6 +87,13 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
         /// </summary>
         public static ChannelFactory<T> GetChannelFactory<T>(string endpointConfigurationName)
         {
+            if (endpointConfigurationName == "*")
+            {
+                var client = (ClientSection)ConfigurationManager.GetSection("system.serviceModel/client");
+                var first = client == null ? null : client.Endpoints.Cast<ChannelEndpointElement>().FirstOrDefault(endpoint => endpoint.Contract == typeof(T).FullName);
+                if (first != null) endpointConfigurationName = first.Name;
+            }
+
             var factory = new ChannelFactory<T>(endpointConfigurationName);
             var binding = factory.Endpoint.Binding;
             binding.ReceiveTimeout = ReceiveTimeout;
