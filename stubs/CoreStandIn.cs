@@ -144,7 +144,11 @@ namespace SetupCenterStandIns
                 var target = ChannelFactory<IOneWay>.CreateChannel(EndpointHelper.CreateBindingFromEndpointString(address.Uri.ToString(), null), address);
                 try
                 {
-                    target.OneWay(buffer.CreateMessage());
+                    // The relay goes to the subscriber, without the HTTP headers of the incoming request.
+                    var relayed = buffer.CreateMessage();
+                    relayed.Headers.To = address.Uri;
+                    relayed.Properties.Remove(HttpRequestMessageProperty.Name);
+                    target.OneWay(relayed);
                 }
                 catch (Exception exception)
                 {

@@ -16,13 +16,22 @@ namespace SiplaceSetupCenter.Proxy.Tests
         public StandInFixture()
         {
             CorePort = Ports.Free();
-            StandIns = new StandIns("localhost", Ports.Free(), CorePort, Ports.Free(), null);
+            CoreTcpPort = Ports.Free();
+            StandIns = new StandIns("localhost", Ports.Free(), CorePort, CoreTcpPort, null);
             StandIns.Start();
         }
 
         public StandIns StandIns { get; private set; }
 
         public int CorePort { get; private set; }
+
+        public int CoreTcpPort { get; private set; }
+
+        /// <summary>A proxy to the adapter stand-in that knows the Core stand-in.</summary>
+        public SiplaceSetupCenter ProxyWithCore()
+        {
+            return new SiplaceSetupCenter(new EndpointAddress(StandIns.AdapterAddress), new WSHttpBinding(SecurityMode.None), "localhost", CorePort, false);
+        }
 
         /// <summary>A proxy to the adapter stand-in, made with an endpoint and a binding.</summary>
         public SiplaceSetupCenter Proxy()

@@ -2639,6 +2639,7 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
             _useCallbackTcpEndpoint = useCallbackTcpPort;
 
             _oibCoreComputerName = coreComputerName;
+            BuildCallBackUri();
 
             bool result = InternalSubscribeToCoreEvents();
             Logger.DoLog("SubscribeToCoreEventsExtended({0}, {1}, {2}, {3}, {4}) finished, returning {5}", coreComputerName, corePortNumber, useCoreTcpPort, callbackPortNumber, useCallbackTcpPort, result);
@@ -2945,8 +2946,8 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
             // the subscription.
             try
             {
-                // The callback host is created only once per instance. It wraps a single
-                // SiplaceSetupCenterNotify object that holds this proxy, so notifications arriving
+                // The callback host is created when there is none, and again after an unsubscribe
+                // closed it. It wraps a single SiplaceSetupCenterNotify object that holds this proxy, so notifications arriving
                 // at the callback address are raised as this object's events.
                 if (_setupCenterNotifyReceiver == null)
                 {
@@ -3206,6 +3207,7 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
                 // The callback host is closed, with a two-second limit, whether or not the remote
                 // unsubscribe worked.
                 EndpointHelper.CloseCommunicationObject(_setupCenterNotifyReceiver, TimeSpan.FromSeconds(2));
+                _setupCenterNotifyReceiver = null;
             }
             catch (Exception exception)
             {
