@@ -52,6 +52,20 @@ namespace SetupCenterStandIns
         /// </summary>
         public void Start()
         {
+            // An event holds a pool thread at each synchronous hop (adapter, Core, subscriber), and the pool
+            // grows slowly; without this, hops in one process wait on each other for seconds.
+            ThreadPool.SetMinThreads(64, 64);
+            StartCore();
+            _adapterHost = new ServiceHost(Adapter);
+            _adapterHost.AddServiceEndpoint(typeof(ISiplaceSetupCenter), EndpointHelper.CreateBindingFromEndpointString(AdapterAddress, null), AdapterAddress);
+            EndpointHelper.OpenServiceHost(_adapterHost, true);
+        }
+
+        /// <summary>
+        /// Opens the Core's host.
+        /// </summary>
+        public void StartCore()
+        {
             _coreHost = new ServiceHost(Core);
             _coreHost.AddServiceEndpoint(typeof(ISubscriptionManager), EndpointHelper.CreateBindingFromEndpointString(CoreAddress, null), CoreAddress + "/" + CoreStandIn.ManagerPath);
             _coreHost.AddServiceEndpoint(typeof(INotificationSink), EndpointHelper.CreateBindingFromEndpointString(CoreAddress, null), CoreAddress + "/" + CoreStandIn.NotificationPath);
@@ -61,19 +75,23 @@ namespace SetupCenterStandIns
                 _coreHost.AddServiceEndpoint(typeof(ISubscriptionManager), EndpointHelper.CreateBindingFromEndpointString(tcpAddress, null), tcpAddress);
             }
             EndpointHelper.OpenServiceHost(_coreHost, true);
-
-            _adapterHost = new ServiceHost(Adapter);
-            _adapterHost.AddServiceEndpoint(typeof(ISiplaceSetupCenter), EndpointHelper.CreateBindingFromEndpointString(AdapterAddress, null), AdapterAddress);
-            EndpointHelper.OpenServiceHost(_adapterHost, true);
         }
 
         /// <summary>
-        /// Closes both hosts; the stand-ins keep their state for the next <see cref="Start"/>.
+        /// Aborts both hosts, as a crash would; the stand-ins keep their state for the next <see cref="Start"/>.
         /// </summary>
         public void Stop()
         {
-            EndpointHelper.CloseCommunicationObject(_adapterHost, TimeSpan.FromSeconds(2));
-            EndpointHelper.CloseCommunicationObject(_coreHost, TimeSpan.FromSeconds(2));
+            if (_adapterHost != null) _adapterHost.Abort();
+            StopCore();
+        }
+
+        /// <summary>
+        /// Aborts the Core's host; the Core keeps its subscriptions for the next <see cref="StartCore"/>.
+        /// </summary>
+        public void StopCore()
+        {
+            if (_coreHost != null) _coreHost.Abort();
         }
 
         public void Dispose()
