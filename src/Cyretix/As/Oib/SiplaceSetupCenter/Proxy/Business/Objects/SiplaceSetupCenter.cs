@@ -2946,8 +2946,9 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
             // the subscription.
             try
             {
-                // The callback host is created when there is none, and again after an unsubscribe
-                // closed it. It wraps a single SiplaceSetupCenterNotify object that holds this proxy, so notifications arriving
+                // The callback host is created when there is none: at the first subscribe, and again
+                // after an unsubscribe closed it. It wraps a single
+                // SiplaceSetupCenterNotify object that holds this proxy, so notifications arriving
                 // at the callback address are raised as this object's events.
                 if (_setupCenterNotifyReceiver == null)
                 {
