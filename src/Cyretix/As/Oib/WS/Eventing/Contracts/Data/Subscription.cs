@@ -18,26 +18,18 @@ namespace Cyretix.As.Oib.WS.Eventing.Contracts.Data
     }
 
     /// <summary>
-    /// A subscription held by the Core: who is notified, of which topic, until when, and through which filter.
+    /// A subscription held by the Core: what was subscribed (delivery, expiry, filter), its id and its topic.
     /// </summary>
     [DataContract(Namespace = EventingNamespace.Uri)]
-    public class Subscription : FilteredRequest
+    public class Subscription : Subscribe
     {
         /// <summary>The subscription manager's reference to this subscription.</summary>
         [DataMember]
         public SubscriptionManager Manager { get; set; }
 
-        /// <summary>Where notifications are delivered.</summary>
-        [DataMember]
-        public Delivery Delivery { get; set; }
-
         /// <summary>Topic of the notifications.</summary>
         [DataMember]
         public string Topic { get; set; }
-
-        /// <summary>Expiry, in UTC.</summary>
-        [DataMember]
-        public Expires Expires { get; set; }
     }
 
     /// <summary>
