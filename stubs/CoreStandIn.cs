@@ -167,14 +167,10 @@ namespace SetupCenterStandIns
         /// </summary>
         private static bool Matches(Subscription subscription, XPathNavigator document)
         {
-            if (subscription.FilterXPath == null) return true;
-            var namespaces = new XmlNamespaceManager(new NameTable());
-            foreach (var prefix in subscription.FilterNamespaces ?? new Dictionary<string, string>())
-            {
-                namespaces.AddNamespace(prefix.Key, prefix.Value);
-            }
-            var expression = XPathExpression.Compile(subscription.FilterXPath);
-            expression.SetContext(namespaces);
+            var filter = subscription.Filter;
+            if (filter == null) return true;
+            var expression = XPathExpression.Compile(filter.XPath);
+            expression.SetContext(filter.Namespaces);
             var result = document.Evaluate(expression);
             var nodes = result as XPathNodeIterator;
             return nodes != null ? nodes.MoveNext() : result is bool ? (bool)result : result != null;
