@@ -133,6 +133,15 @@ namespace SiplaceSetupCenter.Proxy.Tests
                 second.Create(new[] { StandInFixture.Unit("M1") });
                 Take(created);
 
+                var otherValues = Description(id);
+                otherValues.FilterDataType = FilterDataType.FactoryLocation;
+                otherValues.FilterStrings = new List<string> { "2" };
+                using (var refiltered = _fixture.ProxyWithCore())
+                {
+                    refiltered.SubscribeToCoreEvents(otherValues);
+                    Assert.Contains("\"2\"", CoreSubscription(id).FilterXPath);
+                }
+
                 using (var third = _fixture.ProxyWithCore())
                 {
                     third.SubscribeToCoreEvents(Description(id));

@@ -242,11 +242,11 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
         private string _callbackUri;
 
         /// <summary>
-        /// Identifier of the current subscription at the Core.
+        /// Identifier of the current subscription at the Core, or null when there is none.
         /// </summary>
         public schemas.xmlsoap.org.ws._2004._08.eventing.Identifier SubscriptionId
         {
-            get { return new schemas.xmlsoap.org.ws._2004._08.eventing.Identifier { Value = _subscription.Manager.Identifier.GuidString }; }
+            get { return _subscription == null ? null : new schemas.xmlsoap.org.ws._2004._08.eventing.Identifier { Value = _subscription.Manager.Identifier.GuidString }; }
         }
 
         /// <summary>
@@ -2381,10 +2381,15 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
                 }
 
                 // Only a non-permanent subscription is removed at the Core. A permanent one stays
-                // registered after this proxy is gone, and its callback host is not closed here.
+                // registered after this proxy is gone; only its callback host is closed here.
                 if (_nonPermanentSubscribtion)
                 {
                     InternalUnsubscribeFromCoreEvents();
+                }
+                else
+                {
+                    EndpointHelper.CloseCommunicationObject(_setupCenterNotifyReceiver, TimeSpan.FromSeconds(2));
+                    _setupCenterNotifyReceiver = null;
                 }
             }
             catch (CommunicationException exception)
@@ -2443,11 +2448,13 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
             try
             {
                 // The cached channel is released before the factory is replaced, so the next call
-                // builds its channel from the new factory. Failures below are only logged, so the
-                // caller cannot tell whether the new configuration took effect.
+                // builds its channel from the new factory, and the previous factory is closed.
+                // Failures below are logged and passed on to the caller.
                 RelaseProxy();
                 System.ServiceModel.Channels.Binding binding = EndpointHelper.CreateBindingFromEndpointString(strEndpoint, strBinding);
+                var previousFactory = _factory;
                 _factory = new ChannelFactory<ISiplaceSetupCenter>(binding, strEndpoint);
+                EndpointHelper.CloseCommunicationObject(previousFactory, null);
                 Common.Utilities.EndpointHelper.AddWellKnownApplicationBehavior(_factory.Endpoint);
 
                 CheckForSubscriptionFromConfig();
@@ -2455,6 +2462,7 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
             catch (Exception ex)
             {
                 Logger.DoLog("Exception in ConfigureByEndpoint  ", Logger.LogLevel.Exception, ex);
+                throw;
             }
         }
 
@@ -2471,7 +2479,9 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
             try
             {
                 RelaseProxy();
+                var previousFactory = _factory;
                 _factory = new ChannelFactory<ISiplaceSetupCenter>(strEndpoinConfigurationName);
+                EndpointHelper.CloseCommunicationObject(previousFactory, null);
                 Common.Utilities.EndpointHelper.AddWellKnownApplicationBehavior(_factory.Endpoint);
 
                 CheckForSubscriptionFromConfig();
@@ -2479,6 +2489,7 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
             catch (Exception ex)
             {
                 Logger.DoLog("Exception in ConfigureByConfiguration  ", Logger.LogLevel.Exception, ex);
+                throw;
             }
         }
 
@@ -3089,13 +3100,14 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
                         }
                     }
 
-                    // If filterDataType is set but not contained in restored subscription, update filter
-                    if (FilterDataType != FilterDataType.None && _subscription.Filter == null)
+                    // If filterDataType is set but not contained in restored subscription, or its
+                    // values differ from the restored filter, update filter
+                    if (FilterDataType != FilterDataType.None)
                     {
                         var xpathMessageFilter = CreateXPathMessageFilter();
                         // CreateXPathMessageFilter returns null when FilterStrings is null or
-                        // empty, and the subscription then stays unfiltered.
-                        if (xpathMessageFilter != null)
+                        // empty, and the subscription then keeps the filter it has.
+                        if (xpathMessageFilter != null && (_subscription.Filter == null || _subscription.Filter.XPath != xpathMessageFilter.XPath))
                         {
                             updateRequest.Filter = xpathMessageFilter;
                             updateSubscription = true;
@@ -3427,7 +3439,7 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
                 {
                     // Exceptions from subscribing are not caught here. They abort the
                     // parameterless constructor, and in ConfigureByEndpoint and
-                    // ConfigureByConfiguration they are logged and swallowed.
+                    // ConfigureByConfiguration they are logged and passed on.
                     SubscribeToCoreEvents(ProxyEndpointHelper.OIBCoreName);
                 }
             }
