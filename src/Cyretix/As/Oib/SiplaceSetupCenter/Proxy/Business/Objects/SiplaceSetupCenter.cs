@@ -2821,8 +2821,7 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
                 string.Format("//{0}:{1}[{2}]", nameSpacePrefixMessage, xPathFilterDataType, filterExpression) :
                 string.Format("//{0}:{1}[{2}]", nameSpacePrefixData, xPathFilterDataType, filterExpression);
 
-            var xpathMessageFilter = new XPathMessageFilter(xpathExpression, CreateXmlNamespaceManager());
-            return xpathMessageFilter;
+            return new XPathMessageFilter(xpathExpression, CreateXmlNamespaceManager());
         }
 
         /// <summary>
@@ -2884,9 +2883,7 @@ namespace Cyretix.As.Oib.SiplaceSetupCenter.Proxy.Business.Objects
         /// </summary>
         private static XmlNamespaceManager CreateXmlNamespaceManager()
         {
-            var lineConfiguration = new LineConfiguration();
-
-            string xmlMessages = ConvertToXml(lineConfiguration);
+            string xmlMessages = ConvertToXml(new LineConfiguration());
             XmlTextReader reader = new XmlTextReader(xmlMessages, XmlNodeType.Document, null);
             XPathDocument doc = new XPathDocument(reader);
             var nav = doc.CreateNavigator();
